@@ -1,0 +1,12 @@
+-- The batch schedules and the exceptions of their last runs
+CREATE TABLE IF NOT EXISTS batch_schedule
+(
+  SCHEDULEKEY int PRIMARY KEY,
+  PROCESSTYPE int NOT NULL,
+  RUNKEY int NOT NULL,
+  SCHEDULE_STATUS int NOT NULL,
+  TASKSTATUS int,
+  LASTINVOCATIONSTATUS int,
+  LASTERRORMESSAGE text,
+  EXCEPTIONCOUNT int NOT NULL DEFAULT 0
+);
