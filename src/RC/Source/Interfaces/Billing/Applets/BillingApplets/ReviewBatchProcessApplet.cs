@@ -46,7 +46,7 @@ namespace Welririx.Core.BatchProcessing
     #endregion
 
     private const string m_USEREXCEPTIONCOLLECTIONMoniker = "Welririx.Core.BatchProcessing.UserExceptionCollection";
-    private const string m_SCHEDULENMoniker = "Welririx.Core.BatchProcessing.Schedule";
+    private const string m_SCHEDULEMoniker = "Welririx.Core.BatchProcessing.Schedule";
     private const string m_INVALIDSELECTION = "InvalidSelection";
     private const string m_InfoviewerNotAvailable = "InfoviewerNotAvailable";
 
@@ -403,7 +403,7 @@ namespace Welririx.Core.BatchProcessing
         int scheduleKey = Converter.CastToInt(userExceptionGrid.SelectedRows[0].Cells["gcScheduleKey"].Value);
 
         //create schedule component
-        ISchedule schedule = NewComponent(m_SCHEDULENMoniker, base.CurrentUser) as ISchedule;
+        ISchedule schedule = NewComponent(m_SCHEDULEMoniker, base.CurrentUser) as ISchedule;
 
         //load the component for the schedule selected in grid
         if (schedule != null)
