@@ -337,7 +337,7 @@ namespace Welririx.Core.BatchProcessing
         }
         catch (Exception e)
         {
-          l_Result += new Result(this, 1, ResultSeverity.Error, "Unable to load Batch Process Exceptions in LoadBatchException()." + e);
+          l_Result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, "Unable to load Batch Process Exceptions in LoadBatchException()." + e);
         }
       }
 
